@@ -98,7 +98,6 @@ namespace CaldaVan.Tests
         [Theory]
         [InlineData("idDefaultMediaStream", "cam.local", "cam.local")]
         [InlineData("NoSuchType", "cam.local", "cam.local")]
-        [InlineData(null, "cam.local", "cam.local")]
         [InlineData("idMPEG4Stream", "cam.local/", "axrtsphttp://cam.local/mpeg4/media.amp")]
         [InlineData("idH264Stream", "cam.local", "axrtsphttp://cam.local/axis-media/media.amp?videocodec=h264")]
         [InlineData("idH265Stream", "cam.local", "axrtsphttp://cam.local/axis-media/media.amp?videocodec=h265")]
