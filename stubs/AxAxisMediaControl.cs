@@ -1,8 +1,9 @@
 // Stand-in for the Windows Forms wrapper of the AXIS Media Control ActiveX (AxAXISMEDIACONTROLLib).
 // The real wrapper needs Windows and the registered COM control, and Mono's AxHost cannot show an
 // ActiveX, so this plain Control keeps only the members the driver calls. It plays no video: Play
-// and Stop write what they were asked to do, and the camera's errors and status changes are raised
-// by RaiseOnError and RaiseOnStatusChange.
+// and Stop write what they were asked to do, and like the wrapper's methods they throw while the
+// control has no window handle. The camera's errors and status changes are raised by RaiseOnError
+// and RaiseOnStatusChange.
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -69,11 +70,13 @@ namespace AxAXISMEDIACONTROLLib
 
         public void Play()
         {
+            if (!IsHandleCreated) throw new AxHost.InvalidActiveXStateException("Play", AxHost.ActiveXInvokeKind.MethodInvoke);
             Console.WriteLine("AxAxisMediaControl.Play( MediaURL = " + MediaURL + " )");
         }
 
         public void Stop()
         {
+            if (!IsHandleCreated) throw new AxHost.InvalidActiveXStateException("Stop", AxHost.ActiveXInvokeKind.MethodInvoke);
             Console.WriteLine("AxAxisMediaControl.Stop()");
         }
 

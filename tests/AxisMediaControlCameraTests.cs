@@ -155,6 +155,20 @@ namespace CaldaVan.Tests
         }
 
         [Fact]
+        public void DisconnectBeforeTheWindowHandleCancelsTheWaitingPlay()
+        {
+            camera.ChangeCamera(Camera("Lobby", "cam.local", null));
+            camera.Init();
+            camera.Connect(view);
+            camera.Disconnect();
+            IntPtr handle = camera.VideoViewerWinForms.Handle;
+            handle = camera.VideoViewerWinForms.Controls[0].Handle;
+
+            Assert.False(camera.IsConnected);
+            Assert.Equal(new[] { "Waiting for Windows Handle.", "Disconnected" }, statuses);
+        }
+
+        [Fact]
         public void ChangeSizeAndLocationMoveThePanelAndViewer()
         {
             AxAxisMediaControl control = Shown();
@@ -162,7 +176,7 @@ namespace CaldaVan.Tests
             camera.ChangeLocation(new Point(5, 6));
 
             Assert.Equal(new Rectangle(5, 6, 320, 240), camera.VideoViewerWinForms.Bounds);
-            Assert.Equal(new Rectangle(5, 6, 320, 240), control.Bounds);
+            Assert.Equal(new Rectangle(0, 0, 320, 240), control.Bounds);
         }
 
         [Fact]

@@ -138,7 +138,7 @@ namespace CaldaVan.AxisMediaControl.Driver
             base.ChangeLocation( point );
 
             _videoViewerPanel.Location = point;
-            _videoViewerWF.Location = point;
+            _videoViewerWF.Location = new Point(0, 0);
         }
 
         /// <summary>
@@ -297,7 +297,13 @@ namespace CaldaVan.AxisMediaControl.Driver
         {
             Logger.Write("AxisMediaControl.Driver.AxisMediaControlCamera.Disconnect()");
            
-            _videoViewerWF.Stop();
+            // A play still waiting for the window handle is cancelled, and Stop is skipped while the
+            // control has no handle, as in Connect.
+            _videoViewerWF.HandleCreated -= AxisMediaControl_OnHandleCreated;
+            if (_videoViewerWF.IsHandleCreated)
+            {
+                _videoViewerWF.Stop();
+            }
             _videoViewerWF.Visible = false;
 
             OnVideoStatus(this, new VideoStatusArgs("Disconnected"));
@@ -309,9 +315,9 @@ namespace CaldaVan.AxisMediaControl.Driver
         {
             int mouseX = e.fX;
             int mouseY = e.fY;
-            // Hover is forwarded only when the reported point lies inside the control's Bounds.
+            // Hover is forwarded only when the reported point lies inside the control's client area.
             // Parent must be a VideoControl here.
-            if( _videoViewerWF.Bounds.Contains( new Point( mouseX, mouseY ) ) )
+            if( _videoViewerWF.ClientRectangle.Contains( new Point( mouseX, mouseY ) ) )
             {
                 ((VideoControl)Parent).OnMouseHover( sender, new EventArgs());
             }
