@@ -217,7 +217,6 @@ namespace CaldaVan.AxisMediaControl.Driver
                 string mediaURL = CameraProperty( "Address" );
                 _videoViewerWF.MediaUsername = CameraProperty("Username");
                 _videoViewerWF.MediaPassword = CameraProperty("Password");
-                string mediaTypeString = CameraProperty("MediaType");
                 AXISMEDIACONTROL_MediaType mediaType = GetPropertyMediaType();
                 _videoViewerWF.MediaURL = CompleteURL( mediaURL, mediaType );
             }
