@@ -312,11 +312,9 @@ namespace CaldaVan.AxisMediaControl.Driver
 
         private void AxisMediaControl_OnMouseMoveEventHandler( object sender, AxAXISMEDIACONTROLLib._IAxisMediaControlEvents_OnMouseMoveEvent e )
         {
-            int mouseX = e.fX;
-            int mouseY = e.fY;
             // Hover is forwarded only when the reported point lies inside the control's client area.
             // Parent must be a VideoControl here.
-            if( _videoViewerWF.ClientRectangle.Contains( new Point( mouseX, mouseY ) ) )
+            if( _videoViewerWF.ClientRectangle.Contains( new Point( e.fX, e.fY ) ) )
             {
                 ((VideoControl)Parent).OnMouseHover( sender, new EventArgs());
             }
